@@ -73,8 +73,7 @@ public class DragTableObjManager : MonoBehaviour {
 			int iMin = Mathf.Min( m_arrCacheTrans.Count - ShowObject , Mathf.Max( 1-1, nScrollIndex - iHalf ) );
 			int iMax = iMin + ShowObject;
 
-			// The first and last cached children are never toggled.
-			for( int i = 1 ; i < m_arrCacheTrans.Count-1 ; i++ )
+			for( int i = 0 ; i < m_arrCacheTrans.Count ; i++ )
 			{
 				m_arrCacheTrans[i].gameObject.SetActive( i >= iMin && i < iMax );
 			}

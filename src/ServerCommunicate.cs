@@ -843,6 +843,7 @@ public class ServerCommunicate : MonoBehaviour
         if (coroutineLong != null)
         {
             StopCoroutine(coroutineLong);
+            coroutineLong = null;
         }
 
         if (coroutineSend != null)
@@ -850,6 +851,8 @@ public class ServerCommunicate : MonoBehaviour
             StopCoroutine(coroutineSend);
         }
 
+        coroutineWait = null;
+        isWaitReceive = false;
         ExceptionCall("TimeUp", "Connect Time up");
     }
 
@@ -891,7 +894,7 @@ public class ServerCommunicate : MonoBehaviour
 
 		if (coroutineWait == null)
         {
-			coroutineWait = StartCoroutine(LongTimeNoRequestNotice(120));
+			coroutineWait = StartCoroutine(WaitCheck(120));
         }
 
         isWaitReceive = true;
@@ -1083,7 +1086,7 @@ public class ServerCommunicate : MonoBehaviour
 
     public static string ServerDataTransformToClient(string str)
     {
-        str = ServerVerifyTool.Decrypt3DES(str, "");
+        str = ServerVerifyTool.Decrypt3DES(str, "REPLACE_WITH_3DES_KEY_24");
         return str.Replace("\0", string.Empty);
     }
 
@@ -1102,7 +1105,7 @@ public class ServerCommunicate : MonoBehaviour
 
 		if ( instance.listSend.Count > 0 )
 		{
-			SendInfo info = instance.listSend[instance.listSend.Count - 1];
+			SendInfo info = instance.listSend[0];
 
 			if (callback != null)
 			{

@@ -43,7 +43,7 @@ public class ServerVerifyTool : MonoBehaviour
         string encryptString = string.Empty;
         ///自定义加密过程
 
-        encryptString = AndroidTripleDES.Encrypt(key, strString);
+        encryptString = MySecurity.Encrypt3DES_ECB_Zeros(strString, key);
         encryptString = encryptString.Replace("+", "-");
         encryptString = encryptString.Replace("/", "_");
 
@@ -56,7 +56,7 @@ public class ServerVerifyTool : MonoBehaviour
         ///自定义解密过程
         strString = strString.Replace("-", "+");
         strString = strString.Replace("_", "/");
-        decryptString = AndroidTripleDES.Decrypt(key, strString);
+        decryptString = MySecurity.Decrypt3DES_ECB_Zeros(strString, key);
 
         return decryptString.Replace("\0", string.Empty);
     }

@@ -27,6 +27,7 @@ namespace VellaDex
 			// The array is cloned, so later edits to the caller's array leave the rule unchanged.
 			// A null array throws here.
 			mValues = (int[])values.Clone ();
+			CheckVaild ();
 		}
 
 		private bool IsCompareSymbol ()
