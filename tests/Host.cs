@@ -49,13 +49,13 @@ static class Host
 		return port;
 	}
 
-	// Runs frames of the given simulated length until done() holds; false if it never does.
-	public static bool RunUntil(Func<bool> done, float delta = 0.02f, int frames = 3000)
+	// Runs 20 ms frames, in step with the clock, for up to ten seconds until done() holds.
+	public static bool RunUntil(Func<bool> done)
 	{
-		for (int i = 0; i < frames && !done(); i++)
+		for (int i = 0; i < 500 && !done(); i++)
 		{
-			Application.RunFrame(delta);
-			Thread.Sleep(1);
+			Application.RunFrame(0.02f);
+			Thread.Sleep(20);
 		}
 		return done();
 	}

@@ -25,6 +25,7 @@ public class ServerTests
 	public ServerTests()
 	{
 		exceptions.Clear();
+		ServerCommunicate.ClearSendInfo();
 	}
 
 	static ServerCommunicate.SendInfo Login(string server, List<string> replies, params object[] fields)

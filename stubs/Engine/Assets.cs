@@ -41,10 +41,7 @@ namespace UnityEngine
 			string[] found = Directory.GetFiles(dir, Path.GetFileName(file) + ".*");
 			if (found.Length == 0)
 				return null;
-			Object asset = found[0].EndsWith(".asset") ? LoadScriptableObject(found[0]) : new TextAsset(File.ReadAllBytes(found[0]));
-			if (asset != null)
-				asset.name = Path.GetFileName(file);
-			return asset;
+			return found[0].EndsWith(".asset") ? LoadScriptableObject(found[0]) : new TextAsset(File.ReadAllBytes(found[0]));
 		}
 
 		// Unity's YAML: a field is "  name: value", an array field's items follow it as "  - item".
