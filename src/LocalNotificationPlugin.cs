@@ -27,6 +27,9 @@ public class LocalNotificationPlugin : MonoBehaviour {
 		int month	= MyDateTime.Now.Month;
 		int day		= MyDateTime.Now.Day;
 		DateTime newDate = new DateTime( year, month, day, hour, 0, 0 );
+		if( isRepeatDay && newDate <= MyDateTime.Now ){
+			newDate = newDate.AddDays(1);
+		}
 		AddNotification(message, newDate.ToString("yyyy-MM-dd HH:mm:ss"), isRepeatDay ? (int)Repeat.DAY : (int)Repeat.NONE, 1);
 	}
 

@@ -81,10 +81,17 @@ public class MyDateTime
 		IPAddress[] addresses = Dns.GetHostEntry(servers[0]).AddressList;
 		IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], 123);
 		Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-		socket.Connect(ipEndPoint);
-		socket.Send(ntpData);
-		socket.Receive(ntpData);
-		socket.Close();
+		socket.ReceiveTimeout = 3000;
+		try
+		{
+			socket.Connect(ipEndPoint);
+			socket.Send(ntpData);
+			socket.Receive(ntpData);
+		}
+		finally
+		{
+			socket.Close();
+		}
 		
 		ulong intPart = BitConverter.ToUInt32(ntpData, 40), fractPart = BitConverter.ToUInt32(ntpData, 44);
 		

@@ -148,7 +148,7 @@ public class MySecurity
 		byte[] bTargetTemp = null;
 		Decrypt3DES_ECB_Zeros( Convert.FromBase64String( strSource ), out bTargetTemp, Encoding.UTF8.GetBytes( key ) );
 		
-		return Encoding.UTF8.GetString( bTargetTemp );
+		return Encoding.UTF8.GetString( bTargetTemp ).TrimEnd( '\0' );
 	}
 	#endregion
 

@@ -114,7 +114,16 @@ public class SCDownloader
         if (File.Exists(fullPath + m_strTempFileLast) == true)
         {
             Debug.Log("File Exist - Loading");
-            m_fileStream = File.OpenWrite(fullPath + m_strTempFileLast);
+            try {
+                m_fileStream = File.OpenWrite(fullPath + m_strTempFileLast);
+            }
+            catch (System.Exception e)
+            {
+                m_bDownloading = false;
+                m_strError = e.Message;
+                Debug.Log("Stream Exception : " + e.Message);
+                return;
+            }
             nCurrentDownloadingFileSize = m_fileStream.Length;
             m_fileStream.Seek(nCurrentDownloadingFileSize, SeekOrigin.Current);
         }
@@ -134,6 +143,7 @@ public class SCDownloader
             }
         }
         
+        WebResponse fileResponse = null;
         try {
             HttpWebRequest fileRequest = WebRequest.Create(m_strUrl) as HttpWebRequest;
             
@@ -142,8 +152,15 @@ public class SCDownloader
                 fileRequest.AddRange((int)nCurrentDownloadingFileSize);
             }
             
-            WebResponse fileResponse = fileRequest.GetResponse();
+            fileResponse = fileRequest.GetResponse();
             Stream receiveStream = fileResponse.GetResponseStream();
+            
+            if (nCurrentDownloadingFileSize > 0 && ((HttpWebResponse)fileResponse).StatusCode != HttpStatusCode.PartialContent)
+            {
+                // the server sent the whole file, not the rest: start the part again
+                m_fileStream.SetLength(0);
+                nCurrentDownloadingFileSize = 0;
+            }
             
             m_nFileMax = fileResponse.ContentLength > 0 ? nCurrentDownloadingFileSize + (int)fileResponse.ContentLength : 1;
             
@@ -160,6 +177,10 @@ public class SCDownloader
                 readCount = receiveStream.Read(bytes, 0, 512);
             }
             
+            if (fileResponse.ContentLength <= 0)
+            {
+                m_nFileMax = m_nFileLength;
+            }
             m_bDownloadComplete = m_nFileLength == m_nFileMax;
             
             m_fileStream.Flush();
@@ -173,6 +194,10 @@ public class SCDownloader
         }
         catch(System.Exception e)
         {
+            if (fileResponse == null && e is WebException)
+            {
+                fileResponse = ((WebException)e).Response;
+            }
             m_bDownloadComplete = m_nFileLength == m_nFileMax;
             if (m_fileStream != null)
             {
@@ -184,6 +209,10 @@ public class SCDownloader
             m_bDownloading = false;
         }
         
+        if (fileResponse != null)
+        {
+            fileResponse.Close();
+        }
         m_bDownloading = false;
     }
 

@@ -134,12 +134,14 @@ public class PluginTests
 		LocalNotificationPlugin.AddNotification("soon", "2030-07-02 10:00:00", 0, 1);
 		LocalNotificationPlugin.AddNotificationSpecifiesHour("daily", 20, true);
 		LocalNotificationPlugin.AddNotificationSpecifiesHour("gone", 9, false);
+		LocalNotificationPlugin.AddNotificationSpecifiesHour("morning", 9, true);
 		LocalNotificationPlugin.CleanNotification();
 		Assert.Equal(new[]
 		{
 			"new " + Alarm + "()",
 			Alarm + ".sendNotification(, soon, 2030-07-02 10:00:00, 0, 1)",
 			Alarm + ".sendNotification(, daily, 2030-07-01 20:00:00, 3, 1)",
+			Alarm + ".sendNotification(, morning, 2030-07-02 09:00:00, 3, 1)",
 			Alarm + ".Clean()",
 		}, AndroidJavaObject.calls.GetRange(start, AndroidJavaObject.calls.Count - start));
 	}

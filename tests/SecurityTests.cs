@@ -38,7 +38,7 @@ public class SecurityTests
 	{
 		string text = "hello, 世界";
 		Assert.Equal(text, MySecurity.Decrypt3DES_ECB_PKCS7(MySecurity.Encrypt3DES_ECB_PKCS7(text, Key), Key));
-		Assert.Equal(text, MySecurity.Decrypt3DES_ECB_Zeros(MySecurity.Encrypt3DES_ECB_Zeros(text, Key), Key).TrimEnd('\0'));
+		Assert.Equal(text, MySecurity.Decrypt3DES_ECB_Zeros(MySecurity.Encrypt3DES_ECB_Zeros(text, Key), Key));
 		Assert.Equal(16, Convert.FromBase64String(MySecurity.Encrypt3DES_ECB_PKCS7("12345678", Key)).Length);
 		Assert.Equal(8, Convert.FromBase64String(MySecurity.Encrypt3DES_ECB_Zeros("12345678", Key)).Length);
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using LitJson;
 using UnityEngine;
@@ -117,9 +118,9 @@ public class ServerTests
 		}
 	}
 
-	static void Download(SCDownloader downloader, string name)
+	static void Download(SCDownloader downloader, string server, string name)
 	{
-		Assert.True(downloader.StartDownloadFile(Host.ServerUrl + name, name));
+		Assert.True(downloader.StartDownloadFile(server + name, name));
 		Assert.True(SpinWait.SpinUntil(() => !downloader.bDownloading, 10000));
 	}
 
@@ -132,22 +133,65 @@ public class ServerTests
 		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "part.bin.downloadtemp"), content.Take(1000).ToArray());
 
 		SCDownloader downloader = new SCDownloader();
-		Download(downloader, "pack.bin");
+		Download(downloader, Host.ServerUrl, "pack.bin");
 		Assert.True(downloader.bDownloadComplete);
 		Assert.Equal(1f, downloader.fDownloadPercent);
 		Assert.Equal(content, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "pack.bin")));
 
-		Download(downloader, "part.bin");
+		Download(downloader, Host.ServerUrl, "part.bin");
 		Assert.Equal(content, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "part.bin")));
 	}
 
+	// A server that ignores Range and sends the whole file, with or without its length, then closes.
+	static string WholeFileServer(byte[] content, bool withLength)
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		new Thread(delegate()
+		{
+			using (TcpClient client = listener.AcceptTcpClient())
+			{
+				NetworkStream stream = client.GetStream();
+				StreamReader request = new StreamReader(stream);
+				while (!string.IsNullOrEmpty(request.ReadLine())) {}
+				byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\n" + (withLength ? "Content-Length: " + content.Length + "\r\n" : "") + "\r\n");
+				stream.Write(head, 0, head.Length);
+				stream.Write(content, 0, content.Length);
+			}
+			listener.Stop();
+		}).Start();
+		return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+	}
+
 	[Fact]
-	public void AMissingFileGivesAnError()
+	public void AWholeFileInPlaceOfTheRangeOrWithoutALengthIsKeptWhole()
+	{
+		byte[] content = Encoding.ASCII.GetBytes("the whole file");
+		File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "whole.bin.downloadtemp"), Encoding.ASCII.GetBytes("stale part"));
+
+		SCDownloader downloader = new SCDownloader();
+		Download(downloader, WholeFileServer(content, true), "whole.bin");
+		Assert.Equal(content, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "whole.bin")));
+
+		Download(downloader, WholeFileServer(content, false), "unsized.bin");
+		Assert.True(downloader.bDownloadComplete);
+		Assert.Equal(content, File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "unsized.bin")));
+	}
+
+	[Fact]
+	public void AMissingFileOrALockedPartGivesAnError()
 	{
 		SCDownloader downloader = new SCDownloader();
-		Download(downloader, "missing.bin");
+		Download(downloader, Host.ServerUrl, "missing.bin");
 		Assert.False(downloader.bDownloadComplete);
 		Assert.Contains("404", downloader.strError);
 		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "missing.bin")));
+
+		using (new FileStream(Path.Combine(Application.persistentDataPath, "locked.bin.downloadtemp"), FileMode.Create, FileAccess.Write, FileShare.None))
+		{
+			Download(downloader, Host.ServerUrl, "locked.bin");
+		}
+		Assert.False(downloader.bDownloadComplete);
+		Assert.NotEmpty(downloader.strError);
 	}
 }
