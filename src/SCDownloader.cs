@@ -111,36 +111,26 @@ public class SCDownloader
             return;
         }
 
-        if (File.Exists(fullPath + m_strTempFileLast) == true)
-        {
-            Debug.Log("File Exist - Loading");
-            try {
-                m_fileStream = File.OpenWrite(fullPath + m_strTempFileLast);
-            }
-            catch (System.Exception e)
+        try {
+            if (File.Exists(fullPath + m_strTempFileLast) == true)
             {
-                m_bDownloading = false;
-                m_strError = e.Message;
-                Debug.Log("Stream Exception : " + e.Message);
-                return;
+                Debug.Log("File Exist - Loading");
+                m_fileStream = File.OpenWrite(fullPath + m_strTempFileLast);
+                nCurrentDownloadingFileSize = m_fileStream.Length;
+                m_fileStream.Seek(nCurrentDownloadingFileSize, SeekOrigin.Current);
             }
-            nCurrentDownloadingFileSize = m_fileStream.Length;
-            m_fileStream.Seek(nCurrentDownloadingFileSize, SeekOrigin.Current);
-        }
-        else
-        {
-            Debug.Log("File Create");
-            
-            try {
+            else
+            {
+                Debug.Log("File Create");
                 m_fileStream = new FileStream(fullPath + m_strTempFileLast, FileMode.Create);
             }
-            catch (System.Exception e)
-            {
-                m_bDownloading = false;
-                m_strError = e.Message;
-                Debug.Log("Stream Exception : " + e.Message);
-                return;
-            }
+        }
+        catch (System.Exception e)
+        {
+            m_bDownloading = false;
+            m_strError = e.Message;
+            Debug.Log("Stream Exception : " + e.Message);
+            return;
         }
         
         WebResponse fileResponse = null;
