@@ -70,7 +70,7 @@ public class DragTableObjManager : MonoBehaviour {
 			// With ShowObject 3, iHalf is 1. With scroll index 5 and 10 cached, iMin is 4 and iMax
 			// is 7, so children 4 to 6 are shown.
 			int iHalf = Mathf.CeilToInt(0.5f * (ShowObject-1));
-			int iMin = Mathf.Min( m_arrCacheTrans.Count - ShowObject , Mathf.Max( 1-1, nScrollIndex - iHalf ) );
+			int iMin = Mathf.Min( m_arrCacheTrans.Count - ShowObject , Mathf.Max( 0, nScrollIndex - iHalf ) );
 			int iMax = iMin + ShowObject;
 
 			for( int i = 0 ; i < m_arrCacheTrans.Count ; i++ )
