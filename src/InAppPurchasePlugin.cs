@@ -69,10 +69,8 @@ public class InAppPurchasePlugin : MonoBehaviour {
 
     private void OnLaunchPurchaseFail(string message)
     {
-        string[] strArray = message.Split(new char[] { '+' });
-        string str = strArray[0];
-        string str2 = strArray[1];
-        this.OnFailedTransactionForAndroid(str, str2);
+        string[] parts = message.Split('+');
+        this.OnFailedTransactionForAndroid(parts[0], parts[1]);
     }
     private void OnInitIapSuccess( string message ){
          if (onInitFinished != null)
