@@ -106,7 +106,7 @@ public class UIWidgetGroup : MonoBehaviour {
 	{
 		UIWidgetGroup group = go.GetComponent<UIWidgetGroup>();
 		
-		if(group == null) group = (UIWidgetGroup)go.AddComponent<UIWidgetGroup>();
+		if(group == null) group = go.AddComponent<UIWidgetGroup>();
 		
 		group.SetWidget();
 		
