@@ -531,9 +531,9 @@ public class MySecurity
 		_RijndaelManaged.Mode = CipherMode.ECB;
 		_RijndaelManaged.Padding = padding;
 		
-		ICryptoTransform encrypterfyor = _RijndaelManaged.CreateEncryptor();
+		ICryptoTransform encryptor = _RijndaelManaged.CreateEncryptor();
 		// perform encryption
-		targetBytes = encrypterfyor.TransformFinalBlock( sourceBytes, 0, length );
+		targetBytes = encryptor.TransformFinalBlock( sourceBytes, 0, length );
 		
 		return true;
 	}
