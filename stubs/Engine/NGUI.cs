@@ -57,7 +57,6 @@ public class UICamera : MonoBehaviour
 	{
 		None,
 		Always,
-		BasedOnDelta,
 	}
 
 	public class MouseOrTouch
